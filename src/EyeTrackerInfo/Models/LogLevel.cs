@@ -1,0 +1,9 @@
+namespace Briteza.EyeTrackerInfo.Models
+{
+    internal enum LogLevel
+    {
+        None,
+        Error,
+        Verbose
+    }
+}
