@@ -47,9 +47,9 @@ namespace Briteza.EyeTrackerInfo
             }
             finally
             {
-                _argumentParser.Dispose();
-                _streamEngineInfoProvider.Dispose();
-                _nativeLibraryLoader.Dispose();
+                _argumentParser?.Dispose();
+                _streamEngineInfoProvider?.Dispose();
+                _nativeLibraryLoader?.Dispose();
             }
 
             Environment.Exit(exitCode);

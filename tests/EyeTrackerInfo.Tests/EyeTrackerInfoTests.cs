@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Briteza.EyeTrackerInfo.Models;
 using Xunit;
@@ -32,6 +33,22 @@ namespace Briteza.EyeTrackerInfo.Tests
                          "runtimebuildversion", "integrationid", "integrationtype", "lotid",
                          "hwcalibrationversion", "hwcalibrationdate", "None", "Error", "Verbose" })
                 Assert.Contains($"\n{name}\n", _console + "\n");
+        }
+
+        [Fact]
+        public void HelpThatCannotBeWrittenExitsWithTheErrorCode()
+        {
+            // /dev/full makes every console write fail, before anything else is created.
+            var startInfo = new ProcessStartInfo("sh")
+            {
+                ArgumentList = { "-c", "exec dotnet \"$0\" --help > /dev/full", typeof(Program).Assembly.Location }
+            };
+
+            using (var process = Process.Start(startInfo))
+            {
+                process.WaitForExit();
+                Assert.Equal(255, process.ExitCode);
+            }
         }
 
         [Fact]
