@@ -74,7 +74,7 @@ namespace Briteza.EyeTrackerInfo.Models
 
             if (NativeMethods.FreeLibrary(_streamEngineDllHandle)) return;
 
-            _logger.Error($"Failed to unload native libraries.");
+            _logger.Error("Failed to unload native libraries.");
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Briteza.EyeTrackerInfo.Models
             }
             catch (Exception exception)
             {
-                _logger.Error($"Failed to get eye tracker information!", exception);
+                _logger.Error("Failed to get eye tracker information!", exception);
             }
         }
 
